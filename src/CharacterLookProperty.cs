@@ -1,0 +1,6 @@
+namespace ProtoModels {
+	[System.Serializable]
+	public class CharacterLookProperty {
+		public int activeIndex;
+	}
+}

@@ -1,0 +1,4 @@
+public class ConfigBase {
+	public static ConfigBase instance = new ConfigBase();
+	public string rateProvider = "GooglePlay";
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct FloatRange {
+	public float min;
+	public float max;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GGScreenMetrics {
+	public static readonly GGScreenMetrics instance = new GGScreenMetrics();
+
+	public float YDPI => Screen.dpi;
+}

@@ -1,0 +1,6 @@
+public class GGStoryAchivementsController
+{
+	public static readonly GGStoryAchivementsController instance = new GGStoryAchivementsController();
+
+	public GGStoryAchivementBase activeAchivement;
+}

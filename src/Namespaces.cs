@@ -1,0 +1,4 @@
+namespace GGKit {}
+namespace GGKit.PLinq {}
+namespace PCore {}
+namespace GGUtil {}
