@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using UnityEngine;
 
 // Plays matches through the Match scene: the human turns are touches, as a finger would make them.
 public static class MatchRun {
-	const string defaultThrows = "0,-14.1,0;0.5,-13.4,0.6;-0.4,-14.6,-0.5;0,-11.8,0;0.2,-18.3,0;-0.3,-14,0.4";
+	public static int aimFrames = 10;
+	const string defaultThrows = "0,-14.1,0;0.5,-13.4,0.6;-0.4,-14.6,-0.5;0,-11.8,0;0.2,-18.3,0;-0.3,-14,0.4;0.6,-14.3,-0.3";
 
 	public static int VsAi(string[] args) {
 		Setup(args);
@@ -45,34 +47,16 @@ public static class MatchRun {
 	public static bool Play(string throws, Func<bool> stop = null, int maxFrames = 500000) {
 		Vector3[] list = ParseThrows(throws);
 		int turn = 0;
-		CStone watched = null;
-		float cameraZ = 0, sweepersZ = 0;
-		int hits = 0, outs = 0;
 		for (int frame = 0; frame < maxFrames; frame++) {
 			if (MatchScene.ui.rematchPanel.activeSelf || stop != null && stop())
 				return true;
+			if (!ThrowLog.instance)
+				ThrowLog.instance = new GameObject("ThrowLog").AddComponent<ThrowLog>();
 			CMatchController match = MatchScene.ui.match;
 			CHumanPlayer human = match == null ? null : match.players.Find(p => p.inThrow) as CHumanPlayer;
 			if (human != null) {
 				Turn(human, list[turn % list.Length], turn % 3 == 2);
 				turn++;
-			}
-			CStone moving = match == null ? null : match.currentThrownStone;
-			if (moving != null) {
-				if (watched == null) {
-					cameraZ = sweepersZ = float.MaxValue;
-					hits = match.thrown.FindAll(s => s.isHit).Count;
-					outs = match.thrown.FindAll(s => !s.isInGame).Count;
-				}
-				watched = moving;
-				cameraZ = Mathf.Min(cameraZ, MatchScene.camera.transform.position.z);
-				sweepersZ = Mathf.Min(sweepersZ, MatchScene.ui.sweepers[0].transform.position.z);
-			} else if (watched != null) {
-				Vector3 p = watched.position;
-				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  stone rests at ({0:0.00}, {1:0.00}){2}; camera followed it to z={3:0.0}, sweepers to z={4:0.0}; stones hit: {5}, out of play: {6}",
-					p.x, p.z, watched.isInGame ? (CCourt.IsInHouse(p) ? " in the house" : "") : " out of play", cameraZ, sweepersZ,
-					match.thrown.FindAll(s => s.isHit).Count - hits, match.thrown.FindAll(s => !s.isInGame).Count - outs));
-				watched = null;
 			}
 			EngineHost.RunFrame();
 		}
@@ -101,13 +85,46 @@ public static class MatchRun {
 		Vector3 arrowPoint = ui.directionArrow.worldPositionToArrowPosition(new Vector3(target.x, 0, target.z), player.minWorldDistance, player.maxWorldDistance);
 		Vector3 screen = MatchScene.camera.WorldToScreenPoint(arrowPoint);
 		EngineHost.SetTouch(screen, true);
-		Frames(10);
+		Frames(aimFrames);
 		EngineHost.SetTouch(screen, false);
 		Frames(sweep ? 20 : 1);
 		if (sweep) {
 			EngineHost.SetTouch(screen, true);
 			Frames(80);
 			EngineHost.SetTouch(screen, false);
+		}
+	}
+}
+
+// Prints where each thrown stone comes to rest, right after the physics step that stops it (before the match reacts).
+public class ThrowLog : MonoBehaviour {
+	public static ThrowLog instance;
+	CStone watched, reported;
+	float cameraZ, sweepersZ;
+	int hits, outs;
+
+	int Count(Predicate<CStone> p) => MatchScene.ui.match.thrown.FindAll(p).Count;
+
+	IEnumerator Start() {
+		while (true) {
+			yield return new WaitForFixedUpdate();
+			CStone moving = MatchScene.ui.match == null ? null : MatchScene.ui.match.currentThrownStone;
+			if (moving == null || moving == reported)
+				continue;
+			if (moving != watched) {
+				watched = moving;
+				cameraZ = sweepersZ = float.MaxValue;
+				hits = Count(s => s.isHit);
+				outs = Count(s => !s.isInGame);
+			}
+			cameraZ = Mathf.Min(cameraZ, MatchScene.camera.transform.position.z);
+			sweepersZ = Mathf.Min(sweepersZ, MatchScene.ui.sweepers[0].transform.position.z);
+			if (Count(s => s.isInGame && !s.isStill) > 0)
+				continue;
+			reported = moving;
+			Vector3 p = moving.position;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  stone rests at ({0:0.00}, {1:0.00}){2}; camera followed it to z={3:0.0}, sweepers to z={4:0.0}; stones hit: {5}, out of play: {6}",
+				p.x, p.z, moving.isInGame ? (CCourt.IsInHouse(p) ? " in the house" : "") : " out of play", cameraZ, sweepersZ, Count(s => s.isHit) - hits, Count(s => !s.isInGame) - outs));
 		}
 	}
 }

@@ -127,8 +127,11 @@ public static class MatchScene {
 
 		float length = CCourt.halphLengthToMaxPlay + 18;
 		Box("Sheet", 0, -0.5f, 9 - CCourt.halphLengthToMaxPlay / 2, CCourt.width, 1, length).tag = "Floor";
-		Box("LeftBoundary", -CCourt.halphWidth - 0.25f, 0.25f, 0, 0.5f, 1, 2 * length);
-		Box("RightBoundary", CCourt.halphWidth + 0.25f, 0.25f, 0, 0.5f, 1, 2 * length);
+		Box("LeftBoundary", -CCourt.halphWidth - 0.75f, 0.25f, 0, 1.5f, 1, 2 * length);
+		Box("RightBoundary", CCourt.halphWidth + 0.75f, 0.25f, 0, 1.5f, 1, 2 * length);
+		var below = Box("OutOfBounds", 0, -3, 0, 40, 2, 100);
+		below.isTrigger = true;
+		below.gameObject.AddComponent<BallOutsideBounds>();
 		var sea = Box("Sea", 0, -0.3f, -CCourt.halphLengthToMaxPlay - 6, 10, 0.5f, 12);
 		sea.isTrigger = true;
 		sea.gameObject.AddComponent<SeaTrigger>().splashPrefab = splash;
@@ -221,6 +224,7 @@ public static class MatchScene {
 		}
 
 		ui.textBubble.gameObject.SetActive(false);
+		broomMarker.gameObject.SetActive(false);
 		ui.disconnect.gameObject.SetActive(false);
 		ui.waitingForOpponentToStartMessage.SetActive(false);
 		ui.rematchPanel.SetActive(false);

@@ -26,6 +26,54 @@ public static class OnlineRun {
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: coins {1}, Elo {2:0.0}, wins {3}, losses {4}, level {5}", when, m.coins, m.eloRating, m.multiplayerWins, m.multiplayerLoses, GGPlayerSettings.instance.Level()));
 	}
 
+	// Keeps the frames at most `speed` times faster than real time (so both sides' clocks agree), runs the timed options and answers dialogs.
+	class Host : MonoBehaviour {
+		public static float speed;
+		public static SortedList<int, Action> events = new SortedList<int, Action>();
+		Stopwatch clock = Stopwatch.StartNew();
+		int dialogFrames;
+
+		void Update() {
+			while (clock.Elapsed.TotalSeconds * speed < Time.unscaledTime)
+				Thread.Sleep(1);
+			while (events.Count > 0 && events.Keys[0] <= Time.frameCount) {
+				Action a = events.Values[0];
+				events.RemoveAt(0);
+				a();
+			}
+			if (UIDialog.instance != null && UIDialog.instance.gameObject.activeInHierarchy && ++dialogFrames > 50)
+				EngineHost.Send("UIDialog", "OnOK");
+		}
+	}
+
+	static string F(string f, Vector3 v) {
+		return string.Format(CultureInfo.InvariantCulture, f, v.x, v.z);
+	}
+
+	// What this screen shows of the opponent's turn.
+	static string Seen(MatchUI ui) {
+		string s = "";
+		if (ui.match.players[1].inThrow) {
+			s = F("opponent's arrow points at ({0:0.0}, {1:0.0})", ui.directionArrow.pointingTo);
+			if (ui.spinArrow.transform.Find("ArrowHead").GetComponent<Renderer>().enabled)
+				s += F(", spin arrow at ({0:0.0}, {1:0.0})", ui.spinArrow.pointingTo);
+			if (ui.broomMarker.gameObject.activeSelf)
+				s += F(", broom marker at ({0:0.0}, {1:0.0})", ui.broomMarker.position);
+		}
+		if (ui.match.gameType.activePlayerTag == 1 && ui.sweepers[0].GetComponent<Animator>().GetBool("broom"))
+			s += "opponent's sweepers sweep";
+		return s;
+	}
+
+	static void PlaceBroomMarker() {
+		Console.WriteLine("[host] zooms in and places the broom marker");
+		EngineHost.Send("ZoomButton", "OnClick");
+		EngineHost.SetTouch(new Vector3(Screen.width / 2, Screen.height / 2), true);
+		EngineHost.RunUntil(() => false, 60);
+		EngineHost.SetTouch(Vector3.zero, false);
+		EngineHost.Send("BackButton", "OnClick");
+	}
+
 	public static int Online(string[] args) {
 		GGNetwork.port = Int(args, "--port", GGNetwork.port);
 		if (Program.Option(args, "--seed", null) != null)
@@ -44,20 +92,22 @@ public static class OnlineRun {
 		m.opponentStoneMass = Float(args, "--opp-mass", 0);
 		string throws = Program.Option(args, "--throws", "0,-14.1,0;0.5,-13.4,0.6;-0.4,-14.6,-0.5;0.2,-12.5,0");
 		string preset = Program.Option(args, "--preset", null);
-		int idleTurn = Int(args, "--idle-turn", -1), turns = 0, dialogFrames = 0;
-		float speed = Float(args, "--speed", 10);
-		var events = new SortedList<int, Action>();
-		void At(string name, Action a) { int f = Int(args, name, -1); if (f >= 0) events[f] = a; }
-		At("--drop-at", () => {
-			Console.WriteLine("[host] frame " + Time.frameCount + ": " + (Program.Flag(args, "--offline") ? "network off, " : "") + "connection dropped");
-			if (Program.Flag(args, "--offline"))
-				GGSupportMenu.instance.networkConnected = false;
+		int idleTurn = Int(args, "--idle-turn", -1), turns = 0;
+		Host.speed = Float(args, "--speed", 10);
+		void At(string name, string what, Action a) {
+			int f = Int(args, name, -1);
+			if (f >= 0)
+				Host.events[f] = () => { Console.WriteLine("[host] frame " + f + ": " + what); a(); };
+		}
+		bool offline = Program.Flag(args, "--offline");
+		At("--drop-at", offline ? "network off, connection dropped" : "connection dropped", () => {
+			GGSupportMenu.instance.networkConnected = !offline;
 			MatchScene.ui.OnStopServer();
 		});
 		if (!Program.Flag(args, "--stay-away"))
-			At("--back-at", () => { Console.WriteLine("[host] frame " + Time.frameCount + ": reconnecting"); MatchScene.ui.OnStartServer(); });
-		At("--pause-at", () => { Console.WriteLine("[host] frame " + Time.frameCount + ": application paused"); EngineHost.PauseApplication(true); });
-		At("--resume-at", () => { Console.WriteLine("[host] frame " + Time.frameCount + ": application resumed"); EngineHost.PauseApplication(false); });
+			At("--back-at", "reconnecting", () => MatchScene.ui.OnStartServer());
+		At("--pause-at", "application paused", () => EngineHost.PauseApplication(true));
+		At("--resume-at", "application resumed", () => EngineHost.PauseApplication(false));
 
 		Report("Player before the match");
 		GGNetwork net = GGNetwork.instance;
@@ -65,18 +115,12 @@ public static class OnlineRun {
 		while (net.ConnectedPlayers() < 1)
 			Thread.Sleep(10);
 		Console.WriteLine("[host] opponent found in room " + m.supportRoomNameGUID);
+		UnityEngine.Object.DontDestroyOnLoad(new GameObject("OnlineHost").AddComponent<Host>());
 		ScreenNavigation.instance.LoadMatch(p);
-		Stopwatch clock = Stopwatch.StartNew();
 		bool wasInThrow = false;
+		string seen = "";
+		MatchRun.aimFrames = 60;
 		Func<bool> tick = () => {
-			while (clock.Elapsed.TotalSeconds * speed < Time.unscaledTime)
-				Thread.Sleep(1);
-			while (events.Count > 0 && events.Keys[0] <= Time.frameCount) {
-				events.Values[0]();
-				events.RemoveAt(0);
-			}
-			if (UIDialog.instance != null && UIDialog.instance.gameObject.activeSelf && ++dialogFrames > 50)
-				EngineHost.Send("UIDialog", "OnOK");
 			CMatchController match = MatchScene.ui.match;
 			bool inThrow = match != null && match.players.Count > 0 && match.players[0].inThrow;
 			if (inThrow && !wasInThrow) {
@@ -84,6 +128,13 @@ public static class OnlineRun {
 				if (preset != null)
 					MatchScene.ui.OnPresetMessage(preset);
 				preset = null;
+				if (turns == 1)
+					PlaceBroomMarker();
+			}
+			if (match != null && match.players.Count > 1 && Time.frameCount % 25 == 0 && Seen(MatchScene.ui) != seen) {
+				seen = Seen(MatchScene.ui);
+				if (seen != "")
+					Console.WriteLine("[screen] " + seen);
 			}
 			wasInThrow = inThrow;
 			return turns == idleTurn;
@@ -104,8 +155,8 @@ public static class OnlineRun {
 			if (EngineHost.loadedScene == "Main" || done.HasOpponentDeclinedRematch())
 				break;
 			CMatchController next = MatchScene.ui.match;
-			if (next != done && next != null && next.players.Exists(pl => pl.inThrow)) {
-				Console.WriteLine("[host] the rematch has begun");
+			if (next != done && next != null && !MatchScene.ui.waitingForOpponentToStartMessage.activeSelf) {
+				Console.WriteLine("[host] the rematch has begun; " + (CMatchParameters.InitParameters.activePlayerTag == 0 ? "this side" : "the opponent") + " starts");
 				break;
 			}
 			EngineHost.RunFrame();

@@ -53,7 +53,7 @@ public class CStonePhysicsFrictConstXZ : CStonePhysicsBase
 		float spinForceMag = friction * myRigidbody.mass * Physics.gravity.magnitude * 0.3f;
 
 		// The fixed side force pushes x back towards zero: positive when moving towards -x.
-		spinForceMag *= (v.x < 0) ? 1 : -1;
+		spinForceMag *= -MathEx.SignWithZero(v.x);
 
 		frict += Vector3.right * spinForceMag;
 

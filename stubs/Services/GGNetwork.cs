@@ -1,4 +1,4 @@
-// Stand-in for the game's online client (GGNetwork): joins a room of the relay stand-in (GGRelayServer) on 127.0.0.1 over TCP.
+// Stand-in for the game's online client (GGNetwork): joins a room of the relay stand-in (GGRelayServer) on 127.0.0.1 over TCP; hands the game one received message per frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +41,7 @@ public class GGNetwork
 	string room;
 	volatile bool joined;
 	volatile int others;
+	int polledFrame = -1;
 	readonly Queue<byte[]> queue = new Queue<byte[]>();
 	MemoryStream outMsg;
 	BinaryWriter w;
@@ -129,12 +130,13 @@ public class GGNetwork
 	public void Write(Vector3 v) { w.Write(v.x); w.Write(v.y); w.Write(v.z); }
 
 	public bool HasData() {
-		lock(queue) return queue.Count > 0;
+		lock(queue) return queue.Count > 0 && polledFrame != Time.frameCount;
 	}
 
 	public void PollMessage(GGNetworkDeserializer deserializer) {
 		byte[] f;
 		lock(queue) f = queue.Dequeue();
+		polledFrame = Time.frameCount;
 		r = new BinaryReader(new MemoryStream(f, 1, f.Length - 1));
 		deserializer.Deserialize(r.ReadInt32(), this);
 	}
