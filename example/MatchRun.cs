@@ -5,12 +5,13 @@ using UnityEngine;
 
 // Plays matches through the Match scene: the human turns are touches, as a finger would make them.
 public static class MatchRun {
-	public static int aimFrames = 10;
+	public static int aimFrames = 10, zoomTurn;
 	const string defaultThrows = "0,-14.1,0;0.5,-13.4,0.6;-0.4,-14.6,-0.5;0,-11.8,0;0.2,-18.3,0;-0.3,-14,0.4;0.6,-14.3,-0.3";
 
 	public static int VsAi(string[] args) {
 		Setup(args);
 		CMatchParameters.InitParameters = CMatchParameters.CMatchParams.CreateDefault();
+		zoomTurn = Program.Flag(args, "--zoom") ? int.TryParse(Program.Option(args, "--zoom", ""), out int n) ? n : 2 : 0;
 		EngineHost.LoadScene("Match");
 		return Play(Program.Option(args, "--throws", defaultThrows)) ? 0 : 1;
 	}
@@ -55,6 +56,8 @@ public static class MatchRun {
 			CMatchController match = MatchScene.ui.match;
 			CHumanPlayer human = match == null ? null : match.players.Find(p => p.inThrow) as CHumanPlayer;
 			if (human != null) {
+				if (turn + 1 == zoomTurn)
+					Zoom(list[turn % list.Length]);
 				Turn(human, list[turn % list.Length], turn % 3 == 2);
 				turn++;
 			}
@@ -66,6 +69,25 @@ public static class MatchRun {
 	static void Frames(int n) {
 		for (int i = 0; i < n; i++)
 			EngineHost.RunFrame();
+	}
+
+	// Zooms in, touches the sheet so that the broom marker lands on the target, then goes back.
+	static void Zoom(Vector3 target) {
+		EngineHost.Send("ZoomButton", "OnClick");
+		Frames(60);
+		Transform cam = MatchScene.camera.transform;
+		Vector3 at = cam.position;
+		Tap(MatchScene.camera.WorldToScreenPoint(new Vector3(target.x, 0, target.z)) - Vector3.up * Mathf.Max(GGScreenMetrics.instance.YDPI / 2, 40));
+		Console.WriteLine("Zoomed camera at " + at + ", broom marker at " + MatchScene.ui.broomMarker.position);
+		EngineHost.Send("BackButton", "OnClick");
+		Console.WriteLine("Camera back at " + cam.position);
+	}
+
+	public static void Tap(Vector3 screen) {
+		EngineHost.SetTouch(screen, true);
+		Frames(2);
+		EngineHost.SetTouch(screen, false);
+		Frames(1);
 	}
 
 	// x, z: target on the sheet; y: spin (-1..1). Drags the spin thumb, presses on the sheet, releases, then sweeps if asked.

@@ -12,6 +12,13 @@ public class ClickTo : MonoBehaviour {
 	}
 }
 
+// The sea splash's particles, as a person would see them.
+public class SplashLog : MonoBehaviour {
+	void Start() {
+		Debug.Log("Splash at " + transform.position);
+	}
+}
+
 // Builds the Match scene (what the Unity scene file holds) and its prefabs.
 public static class MatchScene {
 	public static CStone.PhysicsType physics = CStone.PhysicsType.SpinAndFrict;
@@ -111,6 +118,9 @@ public static class MatchScene {
 		remote.AddComponent<CRemotePlayer>();
 		var splash = EngineHost.NewPrefab("Splash");
 		splash.AddComponent<ParticleSystem>();
+		var seaSplash = EngineHost.NewPrefab("SeaSplash");
+		seaSplash.AddComponent<ParticleSystem>();
+		seaSplash.AddComponent<SplashLog>();
 
 		camera = Add<Camera>("Main Camera", null, 0, 1.5f, 17);
 		camera.tag = "MainCamera";
@@ -134,7 +144,7 @@ public static class MatchScene {
 		below.gameObject.AddComponent<BallOutsideBounds>();
 		var sea = Box("Sea", 0, -0.3f, -CCourt.halphLengthToMaxPlay - 6, 10, 0.5f, 12);
 		sea.isTrigger = true;
-		sea.gameObject.AddComponent<SeaTrigger>().splashPrefab = splash;
+		sea.gameObject.AddComponent<SeaTrigger>().splashPrefab = seaSplash;
 		var fountain = Add<FountainEffect>("Fountain", null, 0, 0, -CCourt.halphLengthToMaxPlay - 8);
 		fountain.splashPrefab = splash;
 		fountain.centralSplash = fountain.gameObject.AddComponent<ParticleSystem>();
@@ -202,6 +212,7 @@ public static class MatchScene {
 		for (int i = 0; i < messages.Length; i++)
 			Button("PresetMessage" + i, ui.presetMessages.transform, 0, 100 - 70 * i, ui, "OnPresetMessage", messages[i]);
 		Button("ExitButton", root, -560, 300, ui, "OnExit");
+		MainScene.Dialog(root);
 		ui.centerText = Add<UILabel>("CenterText", root, 0, 200);
 		ui.timerLabel = Add<UILabel>("Timer", root, 0, 330);
 		ui.names = Labels("Name", root, 330);

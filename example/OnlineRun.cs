@@ -41,7 +41,7 @@ public static class OnlineRun {
 				events.RemoveAt(0);
 				a();
 			}
-			if (UIDialog.instance != null && UIDialog.instance.gameObject.activeInHierarchy && ++dialogFrames > 50)
+			if (NavigationManager.instance.top == UIDialog.instance.gameObject && ++dialogFrames > 50)
 				EngineHost.Send("UIDialog", "OnOK");
 		}
 	}
@@ -65,13 +65,14 @@ public static class OnlineRun {
 		return s;
 	}
 
-	static void PlaceBroomMarker() {
-		Console.WriteLine("[host] zooms in and places the broom marker");
-		EngineHost.Send("ZoomButton", "OnClick");
-		EngineHost.SetTouch(new Vector3(Screen.width / 2, Screen.height / 2), true);
-		EngineHost.RunUntil(() => false, 60);
-		EngineHost.SetTouch(Vector3.zero, false);
-		EngineHost.Send("BackButton", "OnClick");
+	// The stones and scores on this screen; "mine" are this side's.
+	static string Board(CMatchController m) {
+		CurlingGameType.Score[] sc = m.gameType.score;
+		string s = string.Format("board: points {0} - {1}, sets {2} - {3}, stones", sc[0].points, sc[1].points, sc[0].setsPoints, sc[1].setsPoints);
+		foreach (CStone st in m.thrown)
+			if (st.isInGame)
+				s += F(st.playerTag == 0 ? " mine ({0:0.00}, {1:0.00})" : " theirs ({0:0.00}, {1:0.00})", st.position);
+		return s;
 	}
 
 	public static int Online(string[] args) {
@@ -81,6 +82,7 @@ public static class OnlineRun {
 		CMatchParameters.CMatchParams p = CMatchParameters.CMatchParams.CreateDefault();
 		p.gameMode = MatchType.GameModeMultiplayer;
 		p.activePlayerTag = Int(args, "--tag", 0);
+		p.player1Name = GGPlayerSettings.instance.Model.name = Program.Option(args, "--name", p.player1Name);
 		p.player2Name = Program.Option(args, "--opp-name", "Opponent");
 		CMatchParameters.CMultiplayerParams m = p.multiplayerParams;
 		m.roomType = Enum.Parse<MultiplayerRooms.RoomType>(Program.Option(args, "--room-type", "Club"));
@@ -117,9 +119,10 @@ public static class OnlineRun {
 		Console.WriteLine("[host] opponent found in room " + m.supportRoomNameGUID);
 		UnityEngine.Object.DontDestroyOnLoad(new GameObject("OnlineHost").AddComponent<Host>());
 		ScreenNavigation.instance.LoadMatch(p);
-		bool wasInThrow = false;
+		bool wasInThrow = false, wasAny = false;
 		string seen = "";
 		MatchRun.aimFrames = 60;
+		MatchRun.zoomTurn = 1;
 		Func<bool> tick = () => {
 			CMatchController match = MatchScene.ui.match;
 			bool inThrow = match != null && match.players.Count > 0 && match.players[0].inThrow;
@@ -128,8 +131,6 @@ public static class OnlineRun {
 				if (preset != null)
 					MatchScene.ui.OnPresetMessage(preset);
 				preset = null;
-				if (turns == 1)
-					PlaceBroomMarker();
 			}
 			if (match != null && match.players.Count > 1 && Time.frameCount % 25 == 0 && Seen(MatchScene.ui) != seen) {
 				seen = Seen(MatchScene.ui);
@@ -137,6 +138,10 @@ public static class OnlineRun {
 					Console.WriteLine("[screen] " + seen);
 			}
 			wasInThrow = inThrow;
+			bool any = match != null && match.players.Exists(pl => pl.inThrow);
+			if (any && !wasAny)
+				Console.WriteLine("[screen] " + Board(match));
+			wasAny = any;
 			return turns == idleTurn;
 		};
 		if (!MatchRun.Play(throws, tick))

@@ -9,7 +9,7 @@ using Xunit;
 public class MatchTests : IDisposable {
 	readonly TextWriter console = Console.Out;
 	readonly StringWriter log = new StringWriter();
-	CMatchController match;
+	internal CMatchController match;
 
 	public MatchTests() {
 		EngineHost.Reset();
@@ -25,7 +25,7 @@ public class MatchTests : IDisposable {
 	}
 
 	// hold: the opening text never ends, so the rules are driven by hand.
-	void Start(bool hold = true) {
+	internal void Start(bool hold = true) {
 		CMatchParameters.InitParameters = CMatchParameters.CMatchParams.CreateDefault();
 		EngineHost.LoadScene("Match");
 		if (hold)
@@ -39,13 +39,13 @@ public class MatchTests : IDisposable {
 			EngineHost.RunFrame();
 	}
 
-	CStone Place(int tag, float x, float z) {
+	internal CStone Place(int tag, float x, float z) {
 		CStone s = match.players[tag].CreateStone(match.stonePrefab);
 		s.ResetPositionTo(new Vector3(x, 0.1f, z));
 		return s;
 	}
 
-	bool Said(string pattern) => Regex.IsMatch(log.ToString(), pattern, RegexOptions.Singleline);
+	internal bool Said(string pattern) => Regex.IsMatch(log.ToString(), pattern, RegexOptions.Singleline);
 
 	[Fact]
 	public void FirstEndAgainstAiIsScoredFromWhereTheStonesRestAndTheScorerBeginsTheNext() {

@@ -52,6 +52,8 @@ public class GGNetwork
 	public int ConnectedPlayers() { return others; }
 
 	public void JoinRoom(string roomName) {
+		StopServer();
+		lock(queue) queue.Clear();
 		room = roomName;
 		Debug.Log("GGNetwork: join room " + room + " at 127.0.0.1:" + port);
 		TcpClient c;
