@@ -47,6 +47,8 @@ public class CHumanPlayer : CPlayerBase {
 	}
 
 	void Update() {
+		if (match.isPaused)
+			return;
 		bool down = InputControl.mouseButton;
 		if (inThrow) {
 			Aim(down);
