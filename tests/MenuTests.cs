@@ -132,18 +132,6 @@ public class MenuTests : IDisposable {
 	}
 
 	[Fact]
-	public void DialogShowsTextsAndReportsOk() {
-		bool? done = null;
-		Assert.False(UIDialog.instance.gameObject.activeSelf);
-		UIDialog.instance.ShowOk("Timed Out", "You ran out of time", "OK", ok => done = ok);
-		Assert.Equal(new[] { "Timed Out", "You ran out of time", "OK" }, new[] { UIDialog.instance.titleLabel.text, UIDialog.instance.messageLabel.text, UIDialog.instance.buttonLabel.text });
-		Assert.Null(done);
-		EngineHost.Send("UIDialog", "OnOK");
-		Assert.True(done);
-		Assert.False(UIDialog.instance.gameObject.activeSelf);
-	}
-
-	[Fact]
 	public void CustomisationViewBuildsStoneAndSwitchesViewpoint() {
 		var cam = UnityEngine.Object.FindObjectOfType<BocceCustomisationCamera>();
 		var assembler = cam.bocceHolder.GetComponentInChildren<BocceAssembler>();

@@ -249,6 +249,7 @@ public class OnlineTests : IDisposable, GGNetworkDeserializer {
 	public void WhenTheCountdownEndsTheSideThatStayedWinsAndTheSideThatDroppedForfeits() {
 		Start(0);
 		peer.StopServer();
+		Until(() => match.isPaused);
 		EngineHost.RunUntil(() => MatchScene.ui.rematchPanel.activeSelf, 2000);
 		Assert.True(Said(@"\[DisconnectTimer\] 0:29.*0:00.*Opponent left! You win the match!.*Player Wins!"));
 		Start(0);
