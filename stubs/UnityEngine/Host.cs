@@ -17,11 +17,7 @@ public static partial class EngineHost {
 	const float frameTime = 0.02f;
 	public static string loadedScene { get; private set; }
 	public static string persistentDataPath {
-		get {
-			dataPath ??= Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") ?? Path.Combine(AppContext.BaseDirectory, "persistent");
-			Directory.CreateDirectory(dataPath);
-			return dataPath;
-		}
+		get => dataPath ??= Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") ?? Path.Combine(AppContext.BaseDirectory, "persistent");
 		set => dataPath = value;
 	}
 
