@@ -1,9 +1,5 @@
 using UnityEngine;
 
-public class PassAndPlayButton : MonoBehaviour {
-	void OnClick() { GetComponentInParent<SinglePlayerLayer>().StartPassAndPlay(); }
-}
-
 public static class MainScene {
 	public static void Build() {
 		MatchScene.RegisterPrefabs();
@@ -24,7 +20,7 @@ public static class MainScene {
 		sp.league.SetActive(false);
 		sp.exclamationLeague = W<UISprite>("ExclamationLeague", sp.transform);
 		sp.exclamationLeague.gameObject.SetActive(false);
-		Go("PassAndPlayButton", sp.transform).AddComponent<PassAndPlayButton>();
+		Go("PassAndPlayButton", sp.transform).AddComponent<UIButton>().onClick.Add(new EventDelegate(sp, "StartPassAndPlay"));
 
 		var fb = Go("FBLikeButton", ui).AddComponent<FBLikeButton>();
 		fb.ballText = W<UILabel>("FBLikeLabel", fb.transform);

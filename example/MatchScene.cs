@@ -1,17 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// What an NGUI button's OnClick list does in the editor: forwards the click to a method of a scene object.
-public class ClickTo : MonoBehaviour {
-	public MonoBehaviour target;
-	public string method;
-	public string arg;
-
-	void OnClick() {
-		target.SendMessage(method, arg);
-	}
-}
-
 // The sea splash's particles, as a person would see them.
 public class SplashLog : MonoBehaviour {
 	void Start() {
@@ -55,10 +44,7 @@ public static class MatchScene {
 	}
 
 	static void Button(string name, Transform parent, float x, float y, MonoBehaviour target, string method, string arg = null) {
-		var c = Sprite(name, parent, x, y, 160, 60).gameObject.AddComponent<ClickTo>();
-		c.target = target;
-		c.method = method;
-		c.arg = arg;
+		Sprite(name, parent, x, y, 160, 60).gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method, arg));
 	}
 
 	static BoxCollider Box(string name, float x, float y, float z, float sx, float sy, float sz) {

@@ -1,5 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// The player at this device: drags the direction arrow to aim, sets spin on the slider,
+/// throws on release when the arrow is long enough, then holds a touch to sweep the thrown stone.
+/// </summary>
 public class CHumanPlayer : CPlayerBase {
 	public float minWorldDistance = 20;
 	public float maxWorldDistance = 34;

@@ -1,6 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Runs a match against the AI or pass-and-play, and is the base of the online match: creates
+/// the players, starts each throw, reports to the game type when all stones are still, and shows
+/// the result and rematch.
+/// </summary>
 public class CMatchController : MonoBehaviour {
 	public List<CPlayerBase> players = new List<CPlayerBase>();
 	public List<CStone> thrown = new List<CStone>();
@@ -87,7 +92,9 @@ public class CMatchController : MonoBehaviour {
 		return true;
 	}
 
-	public int OtherPlayerTag(int playerTag) => 1 - playerTag;
+	public int OtherPlayerTag(int playerTag) {
+		return 1 - playerTag;
+	}
 
 	public virtual void OnGameWon(bool isPlayerWinner) {
 		ui.gameDone.ShowAnim(MultiplayerGameDone.GameParams.FromMatch(this).SetWinnerIndex(isPlayerWinner ? 0 : 1).SetDelegate(OnGameWonComplete));
@@ -97,9 +104,13 @@ public class CMatchController : MonoBehaviour {
 		ui.rematchPanel.SetActive(true);
 	}
 
-	public virtual bool HasOpponentDeclinedRematch() => false;
+	public virtual bool HasOpponentDeclinedRematch() {
+		return false;
+	}
 
-	public virtual bool IsMultiplayerDisconnect() => false;
+	public virtual bool IsMultiplayerDisconnect() {
+		return false;
+	}
 
 	public virtual void onRematch(bool success) {
 		if (success)

@@ -1,5 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// Watches the online connection during a match. When this side or the opponent is gone it
+/// counts down waitTime, ends the match if no one comes back, and reports a reconnect.
+/// </summary>
 public class DisconnectHandler : MonoBehaviour
 {
 	public const float waitTime = 30f;

@@ -3,6 +3,10 @@ using System.IO;
 using System.Text.Json;
 using UnityEngine;
 
+/// <summary>
+/// The player's saved profile (coins, rating, wins, name, flag, stone looks), kept as JSON in
+/// the persistent data folder.
+/// </summary>
 public class GGPlayerSettings {
 	[System.Serializable]
 	public class PlayerModel {
@@ -44,11 +48,17 @@ public class GGPlayerSettings {
 		Model.coins += delta;
 	}
 
-	public int Level() => LevelSystem.instance.FindLevel(Model.gamesWon);
+	public int Level() {
+		return LevelSystem.instance.FindLevel(Model.gamesWon);
+	}
 
-	public float LevelProgress() => LevelSystem.instance.Progress(Model.gamesWon);
+	public float LevelProgress() {
+		return LevelSystem.instance.Progress(Model.gamesWon);
+	}
 
-	public string LevelName() => LevelSystem.instance.FindLevelName(Model.gamesWon);
+	public string LevelName() {
+		return LevelSystem.instance.FindLevelName(Model.gamesWon);
+	}
 
 	public ProtoModels.CharacterLookProperty BoccePropertyForType(BoccePropertyType type) {
 		while (Model.looks.Count <= (int)type)
@@ -56,5 +66,7 @@ public class GGPlayerSettings {
 		return Model.looks[(int)type];
 	}
 
-	public int CoinsForLike() => 100;
+	public int CoinsForLike() {
+		return 100;
+	}
 }

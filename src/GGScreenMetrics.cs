@@ -3,5 +3,9 @@ using UnityEngine;
 public class GGScreenMetrics {
 	public static readonly GGScreenMetrics instance = new GGScreenMetrics();
 
-	public float YDPI => Screen.dpi;
+	public float YDPI {
+		get {
+			return Screen.dpi;
+		}
+	}
 }

@@ -21,6 +21,9 @@ public class GameConstants
 	};
 
 	public Country CountryForFlag(string flag) {
-		return Array.Find(countries, c => c.flag == flag) ?? countries[0];
+		Country country = Array.Find(countries, c => c.flag == flag);
+		if (country == null)
+			return countries[0];
+		return country;
 	}
 }

@@ -6,7 +6,9 @@ public class LevelSystem {
 	float[] games = { 0, 2, 5, 10, 20, 35, 55, 80, 110, 150 };
 	string[] names = { "Rookie", "Beginner", "Club Player", "Lead", "Second", "Vice Skip", "Skip", "Master", "Champion", "Legend" };
 
-	public float GetGamesForLevel(int level) => games[Mathf.Clamp(level - 1, 0, games.Length - 1)];
+	public float GetGamesForLevel(int level) {
+		return games[Mathf.Clamp(level - 1, 0, games.Length - 1)];
+	}
 
 	public int FindLevel(float gamesWon) {
 		int level = 1;
@@ -15,7 +17,9 @@ public class LevelSystem {
 		return level;
 	}
 
-	public string FindLevelName(float gamesWon) => names[FindLevel(gamesWon) - 1];
+	public string FindLevelName(float gamesWon) {
+		return names[FindLevel(gamesWon) - 1];
+	}
 
 	public float Progress(float gamesWon) {
 		int level = FindLevel(gamesWon);

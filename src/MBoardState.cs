@@ -17,12 +17,14 @@ public class MBoardState
 	public void Send(List<CStone> thrown, GGNetwork net) {
 		net.BeginMessage(GGNetworkTypeMappings.BALL_POSITION);
 		net.Write(thrown.Count);
-		foreach(CStone s in thrown) new StoneData(s).Write(net);
+		foreach(CStone s in thrown)
+			new StoneData(s).Write(net);
 		net.EndMessage();
 	}
 
 	public void Deserialize(GGNetwork net) {
 		stonesCount = net.ReadInt();
-		for(int i = 0; i < stonesCount; i++) stones[i] = new StoneData(net);
+		for(int i = 0; i < stonesCount; i++)
+			stones[i] = new StoneData(net);
 	}
 }

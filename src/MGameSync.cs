@@ -24,7 +24,8 @@ public class MGameSync
 		net.Write(isSweepFollowing);
 		net.Write(inThrow);
 		net.Write(thrown.Count);
-		foreach(StoneData s in thrown) s.Write(net);
+		foreach(StoneData s in thrown)
+			s.Write(net);
 		net.EndMessage();
 	}
 
@@ -40,6 +41,7 @@ public class MGameSync
 		isSweepFollowing = net.ReadBool();
 		inThrow = net.ReadBool();
 		thrown = new List<StoneData>();
-		for(int n = net.ReadInt(); n > 0; n--) thrown.Add(new StoneData(net));
+		for(int n = net.ReadInt(); n > 0; n--)
+			thrown.Add(new StoneData(net));
 	}
 }

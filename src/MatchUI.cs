@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using RematchStatus = CMultiplayerMatchController.RematchStatus;
 
+/// <summary>
+/// The match screen: names, scores, stones left, centre texts, sweepers, rematch panel and
+/// messages; its buttons call back into the match controller.
+/// </summary>
 public class MatchUI : MonoBehaviour {
 	public CMatchController match;
 	public CameraBehaviour camBeh;

@@ -1,6 +1,10 @@
 using System;
 using UnityEngine;
 
+/// <summary>
+/// The end-of-match panel: winner, points, coins won and level or mission progress; calls
+/// onDone after showTime.
+/// </summary>
 public class MultiplayerGameDone : MonoBehaviour {
 	public UILabel winnerLabel;
 	public UILabel infoLabel;
@@ -21,22 +25,50 @@ public class MultiplayerGameDone : MonoBehaviour {
 			return new GameParams { names = new[] { p.player1Name, p.player2Name }, points = new[] { s[0].totalPoints, s[1].totalPoints } };
 		}
 
-		public GameParams SetWinnerIndex(int index) { winnerIndex = index; return this; }
+		public GameParams SetWinnerIndex(int index) {
+			winnerIndex = index;
+			return this;
+		}
 
-		public GameParams SetWinnings(int coins) { winnings = coins; return this; }
+		public GameParams SetWinnings(int coins) {
+			winnings = coins;
+			return this;
+		}
 
-		public GameParams SetLevels(float start, float end) { levelStart = start; levelEnd = end; return this; }
+		public GameParams SetLevels(float start, float end) {
+			levelStart = start;
+			levelEnd = end;
+			return this;
+		}
 
-		public GameParams SetLevelNames(string start, string end) { levelNameStart = start; levelNameEnd = end; return this; }
+		public GameParams SetLevelNames(string start, string end) {
+			levelNameStart = start;
+			levelNameEnd = end;
+			return this;
+		}
 
-		public GameParams SetPlayerLevels(string player, string opponent) { playerLevel = player; opponentLevel = opponent; return this; }
+		public GameParams SetPlayerLevels(string player, string opponent) {
+			playerLevel = player;
+			opponentLevel = opponent;
+			return this;
+		}
 
-		public GameParams SetDelegate(Action onDone) { this.onDone = onDone; return this; }
+		public GameParams SetDelegate(Action onDone) {
+			this.onDone = onDone;
+			return this;
+		}
 
-		public GameParams SetMissionProgress(string name, float start, float end) { mission = name; missionStart = start; missionEnd = end; return this; }
+		public GameParams SetMissionProgress(string name, float start, float end) {
+			mission = name;
+			missionStart = start;
+			missionEnd = end;
+			return this;
+		}
 	}
 
-	static string Percent(float f) => Mathf.RoundToInt(f * 100) + "%";
+	static string Percent(float f) {
+		return Mathf.RoundToInt(f * 100) + "%";
+	}
 
 	public void ShowAnim(GameParams p) {
 		winnerLabel.text = p.names[p.winnerIndex] + " Wins!";
