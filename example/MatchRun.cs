@@ -66,7 +66,7 @@ public static class MatchRun {
 		return false;
 	}
 
-	static void Frames(int n) {
+	public static void Frames(int n) {
 		for (int i = 0; i < n; i++)
 			EngineHost.RunFrame();
 	}

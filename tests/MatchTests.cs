@@ -34,11 +34,6 @@ public class MatchTests : IDisposable {
 		match = MatchScene.ui.match;
 	}
 
-	static void Frames(int n) {
-		for (int i = 0; i < n; i++)
-			EngineHost.RunFrame();
-	}
-
 	internal CStone Place(int tag, float x, float z) {
 		CStone s = match.players[tag].CreateStone(match.stonePrefab);
 		s.ResetPositionTo(new Vector3(x, 0.1f, z));
@@ -136,7 +131,7 @@ public class MatchTests : IDisposable {
 		g.numLegsInMatch = 2;
 		g.score[0].points = 1;
 		ScoreEnd((0, 0.2f));
-		Frames(20);
+		MatchRun.Frames(20);
 		Assert.True(Said(@"\[CenterText\] 2 - 0.*\[CenterText\] Sets: 1 - 0.*2 sets, 2 points to win set!.*Your Turn!"));
 		Assert.Equal(0, g.score[0].points);
 		Assert.Equal(1, g.score[0].setsPoints);
@@ -145,15 +140,15 @@ public class MatchTests : IDisposable {
 		match.players[0].ClearThrow();
 		g.score[1].points = 1;
 		ScoreEnd((1, 0.3f));
-		Frames(20);
+		MatchRun.Frames(20);
 		Assert.True(Said(@"Sets: 1 - 1"));
 		match.players[1].ClearThrow();
 		match.players[1].StopAllCoroutines();
 		g.score[0].points = 1;
 		ScoreEnd((0, 0.1f), (1, 0.2f));
-		Frames(10);
+		MatchRun.Frames(10);
 		Assert.True(Said(@"Sets: 2 - 1.*\[WinnerText\] Player Wins!.*\[GameDoneInfo\] Points 2 - 1"));
-		Frames(200);
+		MatchRun.Frames(200);
 		Assert.True(MatchScene.ui.rematchPanel.activeSelf);
 		EngineHost.Send("MenuButton", "OnClick");
 		Assert.Equal("Main", EngineHost.loadedScene);
@@ -169,7 +164,7 @@ public class MatchTests : IDisposable {
 		int from = log.GetStringBuilder().Length;
 		match.StartThrow(1);
 		CStone stone = match.players[1].stone;
-		Frames(40);
+		MatchRun.Frames(40);
 		return (Regex.Match(log.ToString().Substring(from), "Throw House Stone|Throw Guard Stone|Take Out").Value, stone.lastThrow);
 	}
 
@@ -259,35 +254,35 @@ public class MatchTests : IDisposable {
 		Vector3 slider = MatchScene.uiCamera.WorldToScreenPoint(MatchScene.ui.spinSlider.target.transform.position);
 		foreach (var (press, drag) in new[] { (MatchScene.camera.WorldToScreenPoint(human.stone.position), Vector3.zero), (slider, new Vector3(640, 300, 0)) }) {
 			EngineHost.SetTouch(press, true);
-			Frames(3);
+			MatchRun.Frames(3);
 			EngineHost.SetTouch(press + drag, true);
-			Frames(3);
+			MatchRun.Frames(3);
 			EngineHost.SetTouch(press, false);
-			Frames(2);
+			MatchRun.Frames(2);
 			Assert.True(human.inThrow);
 		}
 		EngineHost.Send("ZoomButton", "OnClick");
 		EngineHost.SetTouch(new Vector3(640, 420, 0), true);
-		Frames(30);
+		MatchRun.Frames(30);
 		Assert.False(MatchScene.ui.directionArrow.transform.Find("ArrowHead").GetComponent<Renderer>().enabled);
 		EngineHost.SetTouch(Vector3.zero, false);
-		Frames(2);
+		MatchRun.Frames(2);
 		Assert.True(human.inThrow && MatchScene.ui.broomMarker.gameObject.activeSelf);
 		EngineHost.Send("BackButton", "OnClick");
 		Assert.Equal(new Vector3(0, 1.5f, 17), MatchScene.camera.transform.position);
 		MatchRun.Turn(human, new Vector3(0.3f, 0.5f, -13.6f), false);
 		Assert.False(human.inThrow);
-		Frames(1);
+		MatchRun.Frames(1);
 		CStone stone = match.thrown[0];
 		Assert.Equal(0.5f, stone.lastThrow.spinDisplacement, 2);
 		Assert.InRange(Vector3Ex.HorizontalDistance(stone.lastThrow.finalPosWithoutSpin, new Vector3(0.8f, 0, -13.6f)), 0, 0.05f);
 		Assert.Equal(stone, match.currentThrownStone);
 		var broom = MatchScene.ui.sweepers[0].GetComponent<Animator>();
 		EngineHost.SetTouch(new Vector3(640, 300, 0), true);
-		Frames(3);
+		MatchRun.Frames(3);
 		Assert.True(broom.GetBool("broom"));
 		EngineHost.SetTouch(new Vector3(640, 300, 0), false);
-		Frames(2);
+		MatchRun.Frames(2);
 		Assert.False(broom.GetBool("broom"));
 	}
 }

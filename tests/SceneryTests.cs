@@ -18,8 +18,6 @@ public class SceneryTests : IDisposable {
 		Assert.True(MatchRun.Play("0,-14.1,0", () => human.inThrow));
 	}
 
-	static void Frames(int n) => EngineHost.RunUntil(() => false, n);
-
 	[Fact]
 	public void MarkerTutorialRunsOnceFromTheThirdStoneAndIsSaved() {
 		Turn();
@@ -31,7 +29,7 @@ public class SceneryTests : IDisposable {
 			Assert.Equal(turn == 2, hand.activeSelf);
 			if (turn == 2) {
 				EngineHost.Send("ZoomButton", "OnClick");
-				Frames(30);
+				MatchRun.Frames(30);
 				Assert.True(m.Said(@"\[HandText\] Put Marker") && hand.activeSelf);
 				Assert.False(m.Said("Marker helps"));
 				MatchRun.Tap(new Vector3(640, 300, 0));
@@ -50,14 +48,14 @@ public class SceneryTests : IDisposable {
 		Turn();
 		Transform cam = MatchScene.camera.transform, marker = ui.broomMarker;
 		EngineHost.Send("ZoomButton", "OnClick");
-		Frames(80);
+		MatchRun.Frames(80);
 		Assert.InRange(Vector3.Distance(cam.position, ui.zoomInButton.zoomInPos.position), 0, 0.01f);
 		var target = new Vector3(0.5f, 0, -13.4f);
 		MatchRun.Tap(MatchScene.camera.WorldToScreenPoint(target) - Vector3.up * Mathf.Max(GGScreenMetrics.instance.YDPI / 2, 40));
 		Assert.True(marker.gameObject.activeSelf);
 		Assert.InRange(Vector3.Distance(marker.position, target), 0, 0.01f);
 		EngineHost.Send("BackButton", "OnClick");
-		Frames(1);
+		MatchRun.Frames(1);
 		Assert.True(marker.gameObject.activeSelf && human.inThrow);
 		MatchRun.Turn(human, target, false);
 		Assert.False(marker.gameObject.activeSelf);
