@@ -86,12 +86,12 @@ public class ArrowController : MonoBehaviour {
 	bool initialized;
 	private void Init () {
 		if (initialized) return;
-		pointerScale = 0;
+		pointerScale = 1;
 		foreach (BoccePropertyType bPropType in System.Enum.GetValues(typeof(BoccePropertyType))) {
 			ProtoModels.CharacterLookProperty lookProp = GGPlayerSettings.instance.BoccePropertyForType(bPropType);
 			Debug.Log(lookProp.activeIndex);
 			BocceModelConfig.ModelLook look = BocceModelConfig.instance.bocceModels[(int)bPropType].GetModelLook(lookProp.activeIndex);
-			pointerScale += look.lineLength;
+			pointerScale *= look.lineLength;
 		}
 		head = transform.Find("ArrowHead").transform;
 		body = transform.Find("ArrowBody").transform;

@@ -22,12 +22,13 @@ public class BocceCustomisationCamera : MonoBehaviour {
     void Update () {
         rotAngle += Time.deltaTime * rotSpeed;
 
-        float distance = Vector3Ex.HorizontalDistance(destination.camTransform.position, destination.bocceTransform.position);
+        Transform ball = destination.bocceTransform != null ? destination.bocceTransform : bocceHolder;
+        float distance = Vector3Ex.HorizontalDistance(destination.camTransform.position, ball.position);
 
         // Only the authored viewpoint's horizontal distance from the ball target and its height
         // are kept, so the camera orbits at that radius and height while its own angle comes from
         // rotAngle.
-        Vector3 cameraPos = destination.bocceTransform.position.OnGround() + new Vector3(
+        Vector3 cameraPos = ball.position.OnGround() + new Vector3(
                 Mathf.Cos(rotAngle * Mathf.Deg2Rad) * distance, destination.camTransform.position.y, Mathf.Sin(rotAngle * Mathf.Deg2Rad) * distance);
 	
         transform.position = cameraPos;

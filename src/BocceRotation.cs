@@ -11,6 +11,6 @@ public class BocceRotation : MonoBehaviour
     {
         // Angle accumulates in degrees, so 90 gives a quarter turn per second.
         angle += this.angularVelocity * Time.deltaTime;
-        this.transform.localRotation = Quaternion.AngleAxis(this.angle, Vector3.forward);
+        this.transform.localRotation = Quaternion.AngleAxis(this.angle, this.rotationAxis);
     }
 }

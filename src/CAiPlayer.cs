@@ -181,7 +181,7 @@ public class CAiPlayer : CPlayerBase {
 
 			bool shouldCountStone = (stone.isInGame 
 				&& stone != this.stone
-				&& Mathf.Abs (stone.position.z) + CCourt.stoneRadius * 2 >= Mathf.Abs (position.z)
+				&& Mathf.Abs (stone.position.z) < Mathf.Abs (position.z) - CCourt.stoneRadius
 				);
 
 			if (!shouldCountStone) {

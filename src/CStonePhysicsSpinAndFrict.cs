@@ -115,8 +115,11 @@ public class CStonePhysicsSpinAndFrict : CStonePhysicsBase
 		myRigidbody.useGravity = true;
 
 		// Always waits one physics step after leaving kinematic mode before velocity is set, so it
-		// is applied to a dynamic body.
+		// is applied to a dynamic body. That step sees the stone at rest and clears the spin, so
+		// the spin is put back.
+		float spin = spinForce;
 		yield return new WaitForFixedUpdate();
+		spinForce = spin;
 
 		myRigidbody.velocity = velocity;
 		stone.OnStoneThrown();

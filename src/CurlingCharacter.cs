@@ -47,6 +47,7 @@ public class CurlingCharacter : MonoBehaviour {
         playingLooped = true;
 		cachedAudioSource.loop = true;
 		cachedAudioSource.clip = sound;
+		cachedAudioSource.volume = volume;
 		cachedAudioSource.Play();
 	}
     public void	StopSound() {

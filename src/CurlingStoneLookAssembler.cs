@@ -88,11 +88,12 @@ public class CurlingStoneLookAssembler : MonoBehaviour {
             CurlingStoneLookModel model = part.model.GetComponent<CurlingStoneLookModel>();
             Material old = model.stoneRenderer.material;
             model.stoneRenderer.material = stoneMaterial;
-            // The new material takes the old texture; keepOldTexture is not consulted.
-            model.stoneRenderer.material.mainTexture = old.mainTexture;
+            if(keepOldTexture)
+                model.stoneRenderer.material.mainTexture = old.mainTexture;
             old = model.handleRenderer.material;
             model.handleRenderer.material = handleMaterial;
-            model.handleRenderer.material.mainTexture = old.mainTexture;
+            if(keepOldTexture)
+                model.handleRenderer.material.mainTexture = old.mainTexture;
         }
     }
 }

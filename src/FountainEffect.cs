@@ -11,6 +11,7 @@ public class FountainEffect : MonoBehaviour {
 	const float circleDoneDelay = 4.5f;
 	int currentIndex;
 	float timer;
+	List<GameObject> splashes = new List<GameObject>();
 
 	void Awake(){
 		timer = delay;
@@ -31,6 +32,7 @@ public class FountainEffect : MonoBehaviour {
 		GameObject smallSplash = smallSplashes[currentIndex++];
 		GameObject newSplash = Instantiate(splashPrefab) as GameObject;
 		newSplash.transform.position = smallSplash.transform.position;
+		splashes.Add (newSplash);
 		newSplash.SetActive (true);
 		newSplash.GetComponent<ParticleSystem>().Play();
 
@@ -40,6 +42,12 @@ public class FountainEffect : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
+		for(int i = splashes.Count - 1; i >= 0; i--){
+			if(!splashes[i].GetComponent<ParticleSystem>().IsAlive()){
+				Destroy(splashes[i]);
+				splashes.RemoveAt(i);
+			}
+		}
 		timer -= Time.deltaTime;
 		if(timer <= 0){
 			SplashActivate();

@@ -174,6 +174,7 @@ public class MatchTests : IDisposable {
 		Start();
 		var ai = ((CAiPlayer)match.players[1]).ai;
 		float guard = ai.firstShotGuardChance, takeOut = ai.takeOutChance;
+		GaussParams housex = ai.housex;
 		try {
 			float c = -CCourt.halphLengthToCenter;
 			var (said, t) = Ai(100, 0);
@@ -191,14 +192,16 @@ public class MatchTests : IDisposable {
 			Assert.Equal("Throw Guard Stone", said);
 			Assert.InRange(t.finalPosWithoutSpin.z, c + 0.9f, -9);
 			Assert.Equal("Throw House Stone", Ai(0, 0, (1, 0.1f, c), (0, -1.9f, 5), (0, -1.9f, 6), (0, -1.9f, 7), (0, -1.9f, 8)).Item1);
-			var wall = Enumerable.Range(0, 11).Select(i => (0, -1.5f + i * 0.3f, -10f)).ToArray();
-			(said, t) = Ai(0, 0, wall);
+			ai.housex = new GaussParams();
+			var wall = Enumerable.Range(0, 11).Select(i => (0, -2.1f + i * 0.3f, -10f)).ToArray();
+			(said, t) = Ai(0, 0, wall.Append((0, 2, -16f)).ToArray());
 			Assert.Equal("Throw House Stone", said);
-			Assert.InRange(t.spinDisplacement, 0.3f, 1);
+			Assert.InRange(t.spinDisplacement, -1, -0.3f);
 			Assert.Equal("Throw House Stone", Ai(0, 100, wall.Append((0, 0.1f, c)).ToArray()).Item1);
 		} finally {
 			ai.firstShotGuardChance = guard;
 			ai.takeOutChance = takeOut;
+			ai.housex = housex;
 		}
 	}
 
@@ -228,6 +231,7 @@ public class MatchTests : IDisposable {
 		}
 		MatchScene.physics = CStone.PhysicsType.SpinAndFrict;
 		Start();
+		match.stonePrefab.GetComponent<CStone>().minVelocity = 0.05f;
 		var (at, bend) = Throw(0.5f, -13.4f, -0.6f);
 		Assert.InRange(Vector3Ex.HorizontalDistance(at, new Vector3(0.5f, 0, -13.4f)), 0, 0.3f);
 		Assert.True(bend > 0.1f);

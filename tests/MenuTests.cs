@@ -149,6 +149,13 @@ public class MenuTests : IDisposable {
 			Assert.Equal(d.camTransform.position.y, cam.transform.position.y, 3);
 			Assert.True(Vector3.Distance(d.bocceTransform.position, cam.bocceHolder.position) < 0.01f);
 		}
+		var close = cam.camTransforms[1];
+		close.bocceTransform = null;
+		cam.SetNewDestination(BoccePropertyType.BocceBall);
+		Vector3 held = cam.bocceHolder.position;
+		EngineHost.RunUntil(() => false, 10);
+		Assert.Equal(Vector3Ex.HorizontalDistance(close.camTransform.position, held), Vector3Ex.HorizontalDistance(cam.transform.position, held), 3);
+		Assert.Equal(held, cam.bocceHolder.position);
 		BocceModelConfig.instance.DeleteBocce(assembler);
 		EngineHost.RunFrame();
 		Assert.Empty(assembler.assembledParts);

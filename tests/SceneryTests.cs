@@ -61,6 +61,21 @@ public class SceneryTests : IDisposable {
 		Assert.False(marker.gameObject.activeSelf);
 	}
 
+	class Live : MonoBehaviour {
+		internal static int count;
+		void Awake() => count++;
+		void OnDestroy() => count--;
+	}
+
+	[Fact]
+	public void FountainSplashesAreDestroyedOnceTheirParticlesAreDone() {
+		m.Start();
+		UnityEngine.Object.FindObjectOfType<FountainEffect>().splashPrefab.AddComponent<Live>();
+		Live.count = 0;
+		MatchRun.Frames(1000);
+		Assert.InRange(Live.count, 0, 3);
+	}
+
 	[Fact]
 	public void StonePastTheBackLineSplashesIntoTheSeaAndIsOutOfPlayOnLeavingIt() {
 		m.Start();
