@@ -166,7 +166,7 @@ public class CAiPlayer : CPlayerBase {
 			}
 
 			// Spin follows the side the blockers average on; zero or no blockers gives positive.
-			float spinx = (float)MathEx.SignZeroPositive (guardStonesXValue) * ai.avoidSpinX.Random();
+			float spinx = MathEx.SignZeroPositive (guardStonesXValue) * ai.avoidSpinX.Random();
 
 			Throw (pos, spinx);
 
@@ -321,7 +321,7 @@ public class CAiPlayer : CPlayerBase {
 
 		private bool IsNewSweepStart()
 		{
-			return UnityEngine.Random.Range (0f, 100f) < 1f;	
+			return Random.Range (0f, 100f) < 1f;	
 		}
 
 		private void InitNewSweep()

@@ -282,7 +282,7 @@ public class CMultiplayerMatchController : CMatchController, DisconnectHandlerDe
 	
 	public void CreateRemotePlayer()
 	{
-		GameObject rp = (GameObject)Instantiate(starter.remotePrefab);
+		GameObject rp = Instantiate(starter.remotePrefab);
 		CRemotePlayer crp = rp.GetComponent< CRemotePlayer >();
 		// players.Count is read before Add, so it is the new player's index and tag.
 		crp.Init(this, ui.directionArrow, players.Count, players.Count == 0 ? Color.green : Color.red);			

@@ -44,7 +44,7 @@ public class CPlayerBase : MonoBehaviour
 	public virtual CStone CreateStone(GameObject prefab)
 	{
         Debug.Log("CreateStone - base");
-		GameObject stone = (GameObject)Instantiate(prefab);
+		GameObject stone = Instantiate(prefab);
 		CStone cstone = stone.GetComponent< CStone >();
 		
 		// The new stone is registered with the match before it is returned.

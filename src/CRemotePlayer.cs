@@ -49,7 +49,7 @@ public class CRemotePlayer : CPlayerBase
 	public override CStone CreateStone(GameObject prefab)
 	{
 		Debug.Log("CreateStone - remote");
-		GameObject newBall = (GameObject)GameObject.Instantiate(prefab);
+		GameObject newBall = GameObject.Instantiate(prefab);
 		 
 		CStone stone = newBall.GetComponent<CStone>();
 		stone.Init(match, playerTag, playerColor, CMatchParameters.InitParameters.multiplayerParams.GetBocceInfo(BoccePropertyType.BocceBall).lookIndex, CMatchParameters.InitParameters.multiplayerParams.opponentStoneMass);

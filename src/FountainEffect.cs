@@ -30,7 +30,7 @@ public class FountainEffect : MonoBehaviour {
 		}
 
 		GameObject smallSplash = smallSplashes[currentIndex++];
-		GameObject newSplash = Instantiate(splashPrefab) as GameObject;
+		GameObject newSplash = Instantiate(splashPrefab);
 		newSplash.transform.position = smallSplash.transform.position;
 		splashes.Add (newSplash);
 		newSplash.SetActive (true);

@@ -11,7 +11,7 @@ public class SeaTrigger : BallOutsideBounds {
 	/// Every entering collider spawns its own splash; the base entry handling runs on exit instead.
 	/// </summary>
 	protected override void OnTriggerEnter(Collider other){
-		GameObject newSplash = Instantiate(splashPrefab) as GameObject;
+		GameObject newSplash = Instantiate(splashPrefab);
 		newSplash.transform.position = other.transform.position;
 		splashes.Add (newSplash);
 		newSplash.SetActive (true);
