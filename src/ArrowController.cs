@@ -93,8 +93,8 @@ public class ArrowController : MonoBehaviour {
 			BocceModelConfig.ModelLook look = BocceModelConfig.instance.bocceModels[(int)bPropType].GetModelLook(lookProp.activeIndex);
 			pointerScale *= look.lineLength;
 		}
-		head = transform.Find("ArrowHead").transform;
-		body = transform.Find("ArrowBody").transform;
+		head = transform.Find("ArrowHead");
+		body = transform.Find("ArrowBody");
 		
 		// Origin is recorded only after this half-body shift forward.
 		myTransform.position += new Vector3(0, 0, body.localScale.z * 0.5f);

@@ -39,8 +39,8 @@ public class BocceCustomisationCamera : MonoBehaviour {
             // The factor is speed times frame time, so at 60 fps with 10 the holder covers about a
             // sixth of the remaining gap each frame. Lerp clamps, so frames longer than 0.1 s snap
             // it.
-            bocceHolder.transform.position = Vector3.Lerp(bocceHolder.transform.position, destination.bocceTransform.position, positionLerpVelocity * Time.deltaTime);
-            bocceHolder.transform.rotation = Quaternion.Lerp(bocceHolder.transform.rotation, destination.bocceTransform.rotation, rotationLerpVelocity * Time.deltaTime);
+            bocceHolder.position = Vector3.Lerp(bocceHolder.position, destination.bocceTransform.position, positionLerpVelocity * Time.deltaTime);
+            bocceHolder.rotation = Quaternion.Lerp(bocceHolder.rotation, destination.bocceTransform.rotation, rotationLerpVelocity * Time.deltaTime);
         }
 	}
 

@@ -209,8 +209,7 @@ public class BocceModelConfig : ScriptableObject
 
         private GameObject CreateBoccePart(ModelLook newLook)
         {
-            GameObject boccePart;
-            boccePart = GameObject.Instantiate(model[newLook.modelID]);
+            GameObject boccePart = GameObject.Instantiate(model[newLook.modelID]);
 
             ChangeTexture(boccePart, newLook);
 
@@ -266,9 +265,7 @@ public class BocceModelConfig : ScriptableObject
         /// </summary>
         public static Texture LoadTexture(string textureName)
         {
-            string path = "stone-textures/";
-            Texture tex = Resources.Load<Texture>(path + textureName);
-            return tex;
+            return Resources.Load<Texture>("stone-textures/" + textureName);
         }
 
         public bool isOwned

@@ -185,8 +185,7 @@ public class CRemotePlayer : CPlayerBase
 			arrowsStartingPosition.dirArrowPointingPos = Vector3.Lerp (arrowsStartingPosition.dirArrowPointingPos, arrowsPointingPosition.dirArrowPointingPos, 4f * Time.deltaTime);
 			arrow.PointTo(arrowsStartingPosition.dirArrowPointingPos);
 			
-			Color col = playerColor;
-			arrow.SetColor(col);
+			arrow.SetColor(playerColor);
 		}
 		
 		if (arrowsPointingPosition.spinArrowPointingPos == Vector3.zero)
@@ -199,8 +198,7 @@ public class CRemotePlayer : CPlayerBase
 		{
 			match.ui.spinArrow.Hide (false);
 			
-			Color col = Color.white;;
-			match.ui.spinArrow.SetColor(col);
+			match.ui.spinArrow.SetColor(Color.white);
 
 			arrowsStartingPosition.spinArrowPointingPos = Vector3.Lerp (arrowsStartingPosition.spinArrowPointingPos, arrowsPointingPosition.spinArrowPointingPos, 4f * Time.deltaTime);
 		

@@ -193,8 +193,8 @@ public class CStone : MonoBehaviour
 	{
 		gameObject.SetActive(previousState.isInGame);
 
-		myRigidbody.isKinematic = previousState.isInGame ? false : true;
-		myRigidbody.useGravity = previousState.isInGame ? true : false;
+		myRigidbody.isKinematic = !previousState.isInGame;
+		myRigidbody.useGravity = previousState.isInGame;
 		isInGame = previousState.isInGame;
 
 		myTransform.position = previousState.position;

@@ -95,8 +95,6 @@ public class CStonePhysicsSpinAndFrict : CStonePhysicsBase
 		// set start velocity
 		Vector3 v = direction.normalized * initSpeed;
 
-		float t = initSpeed / (mu * Mathf.Abs(g));
-
 		// calculate spinForce
 		float spinForce = SpinForceCalculator.CalcSideForce(this, finalPosWithoutSpin + new Vector3(-spinDisplacement,0, 0), finalPosWithoutSpin, 0.01f, 500);
 		SetSpinForce(spinForce);
@@ -145,8 +143,6 @@ public class CStonePhysicsSpinAndFrict : CStonePhysicsBase
 		
 		// set start velocity
 		Vector3 v = direction.normalized * initSpeed;
-		
-		float t = initSpeed / (mu * Mathf.Abs(g));
 
 		Vector3 spinForce = spinForceMag * Vector3.right / myRigidbody.mass;
 		Vector3 frict = - v.normalized * friction * Physics.gravity.magnitude;

@@ -22,8 +22,6 @@ public class CStonePhysicsSpinAsSpring : CStonePhysicsBase
 
 	CStone stone;
 
-	Vector3 initPosition;
-
 	public	override	void		Init(float minVelocity, float friction, CStone stone)
 	{
 		myRigidbody = GetComponent<Rigidbody>();
@@ -86,8 +84,6 @@ public class CStonePhysicsSpinAsSpring : CStonePhysicsBase
 		Debug.Log(finalPosWithoutSpin);
 		Debug.Log(spinDisplacement);
 
-		// initPosition is stored but this class does not read it again.
-		initPosition = myTransform.position;
 		finalPosWithoutSpin.y = myTransform.position.y;
 
 		float mu = friction;

@@ -175,8 +175,6 @@ public class CurlingGameType : MonoBehaviour {
         CStone cloesestOther = ClosestScoringStoneFromPlayer(match.OtherPlayerTag(closest.playerTag));
         float distToCenter = cloesestOther == null ? CCourt.houseRadius + CCourt.stoneRadius : CCourt.DistanceToCenter(cloesestOther.position);
 
-        // Unused counter.
-        int index = 0;
         foreach (CStone stone in match.thrown) {
             if(!stone.isInGame || !CCourt.IsInHouse(stone.position) || stone.playerTag != closest.playerTag) {
                 stone.arrow.gameObject.SetActive(false);
@@ -271,7 +269,6 @@ public class CurlingGameType : MonoBehaviour {
 
         CStone cloesestOther = ClosestScoringStoneFromPlayer(match.OtherPlayerTag(closest.playerTag));
         float distToCenter = cloesestOther == null ? CCourt.houseRadius + CCourt.stoneRadius : CCourt.DistanceToCenter(cloesestOther.position);
-        int points = 0;
         foreach (CStone stone in match.thrown) {
             if(!stone.isInGame || !CCourt.IsInHouse(stone.position) || stone.playerTag != closest.playerTag){
                 continue;

@@ -3,13 +3,10 @@ using UnityEngine;
 public class FBLikeButton : MonoBehaviour {
     public UILabel ballText;
 
-    public FBLikeButton() {
-    }
-
 
   void Awake()
   {
-    ballText.text = "+" + GGPlayerSettings.instance.CoinsForLike() + " Coins"; ;
+    ballText.text = "+" + GGPlayerSettings.instance.CoinsForLike() + " Coins";
       
   }
 

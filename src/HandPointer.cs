@@ -59,9 +59,8 @@ public class HandPointer : MonoBehaviour {
 
         this.height = height;
 
-        Vector3 newScale = new Vector3();
         // Height 0 gives unit scale, height 1 gives scaleWhenHigh; z scale stays 1.
-        newScale = Vector3.Lerp(Vector3.one, new Vector3(scaleWhenHigh, scaleWhenHigh, 1f), height);
+        Vector3 newScale = Vector3.Lerp(Vector3.one, new Vector3(scaleWhenHigh, scaleWhenHigh, 1f), height);
         hand.cachedTransform.localScale = newScale;
         handShadow.cachedTransform.localScale = Vector3.Lerp(Vector3.one, new Vector3(scaleWhenHigh, scaleWhenHigh, 1f), height);
 

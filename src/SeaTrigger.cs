@@ -35,8 +35,7 @@ public class SeaTrigger : BallOutsideBounds {
 		// RemoveAt shifts the next splash into slot i, so it is skipped and checked next frame.
 		for(int i=0; i<splashes.Count; i++){
 			if(!splashes[i].GetComponent<ParticleSystem>().IsAlive()){
-				GameObject splashGO = splashes[i];
-				Destroy(splashGO);
+				Destroy(splashes[i]);
 				splashes.RemoveAt(i);
 			}
 		}

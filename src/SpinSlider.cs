@@ -70,8 +70,6 @@ public class SpinSlider : MonoBehaviour
 
 	void AdjustThumbPosition()
 	{
-		// oldSpin is read but not used afterwards.
-		float oldSpin=spin;
 		Vector3 pos = UICamera.mainCamera.ScreenToWorldPoint( UICamera.currentTouch.pos );
 		Vector3 thumbPos=target.cachedTransform.position;
 		Vector3[] corners=container.worldCorners;

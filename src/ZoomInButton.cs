@@ -47,7 +47,7 @@ public class ZoomInButton : MonoBehaviour
 			return;
 		floor = new Plane( Vector3.up, new Vector3(0,0,0) );
 		gameObject.SetActive( false );
-		mainCamera2.gameObject.SetActive( false );
+		mainCamera2.SetActive( false );
 		initialized=true;
 	}
 
@@ -143,7 +143,7 @@ public class ZoomInButton : MonoBehaviour
 			ui.handPointer.Hide();
 			inTutorial=false;
 		}
-		mainCamera2.gameObject.SetActive( false );
+		mainCamera2.SetActive( false );
 		// Stops the tutorial coroutine so it cannot keep the hand pointer or flag set after
 		// hiding.
 		StopAllCoroutines();
@@ -160,8 +160,7 @@ public class ZoomInButton : MonoBehaviour
 
 	void UpdateDisplay()
 	{
-		bool show = true;
-		backButton.SetActive(zoomedIn==show);
+		backButton.SetActive(zoomedIn);
 		zoomButton.SetActive(!zoomedIn);
 		mainCamera2.SetActive(!zoomedIn);
 	}
@@ -196,7 +195,7 @@ public class ZoomInButton : MonoBehaviour
 				{
 					var hitPoint = ray.GetPoint(enter);
 					broomMarker.gameObject.SetActive(true);
-					broomMarker.transform.position=hitPoint;
+					broomMarker.position=hitPoint;
 					ui.match.SendBroomMarkerUpdate(hitPoint, true);
 					if(GGPlayerSettings.instance.Model.markTutorialShownTimes==0)
 					{
