@@ -3,7 +3,7 @@ using UnityEngine;
 public class BocceRotation : MonoBehaviour
 {
     private float angle;
-    public Vector3 rotationAxis = new Vector3(0f, 0f, 1f);
+    public Vector3 rotationAxis = Vector3.forward;
     public Vector3 rotationPivot = Vector3.zero;
     public float angularVelocity = 90f;
 	

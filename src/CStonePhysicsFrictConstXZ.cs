@@ -60,8 +60,8 @@ public class CStonePhysicsFrictConstXZ : CStonePhysicsBase
 		float pointRemainsOnSameSideInZ = v.z;
 		// Speed change in one fixed step from z friction. Below this the stone stops instead of
 		// overshooting.
-		float MinFrictForVelocityInZ = (-frict.z) * (Time.fixedDeltaTime / myRigidbody.mass);
-		if (Mathf.Abs(pointRemainsOnSameSideInZ) < Mathf.Abs(MinFrictForVelocityInZ))
+		float minFrictForVelocityInZ = (-frict.z) * (Time.fixedDeltaTime / myRigidbody.mass);
+		if (Mathf.Abs(pointRemainsOnSameSideInZ) < Mathf.Abs(minFrictForVelocityInZ))
 		{
 			myRigidbody.velocity = Vector3.zero;
 			spinDisplacement = 0;

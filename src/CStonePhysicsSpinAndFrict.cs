@@ -54,8 +54,8 @@ public class CStonePhysicsSpinAndFrict : CStonePhysicsBase
 
 		float mag = v.magnitude;
 		// Same anti-overshoot rule as the other models, but on the full speed.
-		float MinFrictForVelocityInZ = frict.magnitude * (Time.fixedDeltaTime / myRigidbody.mass);
-		if (Mathf.Abs(mag) < Mathf.Abs(MinFrictForVelocityInZ))
+		float minFrictForVelocity = frict.magnitude * (Time.fixedDeltaTime / myRigidbody.mass);
+		if (Mathf.Abs(mag) < Mathf.Abs(minFrictForVelocity))
 		{
 			myRigidbody.velocity = Vector3.zero;
 			spinForce = 0;

@@ -52,8 +52,8 @@ public class CStonePhysicsSpinAsSpring : CStonePhysicsBase
 		Vector3 frict = Vector3.forward * friction * myRigidbody.mass * Physics.gravity.magnitude ;
 
 		float pointRemainsOnSameSideInZ = v.z;
-		float MinFrictForVelocityInZ = (-frict.z) * (Time.fixedDeltaTime / myRigidbody.mass);
-		if (Mathf.Abs(pointRemainsOnSameSideInZ) < Mathf.Abs(MinFrictForVelocityInZ))
+		float minFrictForVelocityInZ = (-frict.z) * (Time.fixedDeltaTime / myRigidbody.mass);
+		if (Mathf.Abs(pointRemainsOnSameSideInZ) < Mathf.Abs(minFrictForVelocityInZ))
 		{
 			myRigidbody.velocity = Vector3.zero;
 			spinDisplacement = 0;

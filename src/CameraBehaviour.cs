@@ -27,7 +27,7 @@ public class CameraBehaviour : MonoBehaviour
         // Subscribed once here. Each MoveToInitialPosition call only swaps the callback it
         // forwards to.
         move.onMoveDone += OnMoveToInitialDone;
-        floor = new Plane(Vector3.up, new Vector3(0, 0, 0));
+        floor = new Plane(Vector3.up, Vector3.zero);
     }
 
     void OnMoveToInitialDone()

@@ -45,7 +45,7 @@ public class ZoomInButton : MonoBehaviour
 	{
 		if(initialized)
 			return;
-		floor = new Plane( Vector3.up, new Vector3(0,0,0) );
+		floor = new Plane( Vector3.up, Vector3.zero );
 		gameObject.SetActive( false );
 		mainCamera2.SetActive( false );
 		initialized=true;
